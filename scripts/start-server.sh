@@ -29,8 +29,14 @@ for _ in $(seq 60); do
     sleep 1
 done
 if [ "${fresh:-0}" = 1 ]; then
+    # MariaDB gives sys.innodb_lock_waits.locked_type (an ENUM of information_schema) a length of
+    # 2 characters, which a DataTable loading 'RECORD' refuses; MySQL 8.0 has a varchar(32) there.
+    lockview=$(mariadb --no-defaults --socket="$sock" -uroot -N -e "select view_definition
+        from information_schema.views where table_schema='sys' and table_name='innodb_lock_waits'")
+    lockview=${lockview//'`rl`.`lock_type` AS'/'cast(`rl`.`lock_type` as char(32)) AS'}
     mariadb --no-defaults --socket="$sock" -uroot -e \
         "create user 'glance'@'127.0.0.1' identified by 'glance';
-         grant all on *.* to 'glance'@'127.0.0.1'; flush privileges;"
+         grant all on *.* to 'glance'@'127.0.0.1'; flush privileges;
+         create or replace sql security invoker view sys.innodb_lock_waits as $lockview;"
 fi
 mariadb-admin --no-defaults --socket="$sock" -uroot ping

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using MySql.Data.MySqlClient;
 using MySQLGlance.Engine;
@@ -18,9 +19,36 @@ namespace MySQLGlance.Tests
             return connection;
         }
 
+        public static void Execute(MySqlConnection connection, string sql)
+        {
+            new MySqlCommand(sql, connection).ExecuteNonQuery();
+        }
+
         public static SQLite NewStore()
         {
             return new SQLite(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite"));
+        }
+
+        /// <summary>A time of the test day, before 10 o'clock where the format of the look-ups matters.</summary>
+        public static DateTime At(string time)
+        {
+            return DateTime.Parse("2026-12-13 " + time);
+        }
+
+        /// <summary>Writes rows into a history table through PerfView.SaveData, as the sampler does.</summary>
+        public static void Save(PerfView view, string table, string columns, params object[][] rows)
+        {
+            var data = new DataTable();
+            var names = columns.Split(',');
+            for (int i = 0; i < names.Length; i++)
+            {
+                data.Columns.Add(names[i], rows[0][i].GetType());
+            }
+            foreach (var row in rows)
+            {
+                data.Rows.Add(row);
+            }
+            view.SaveData(data, table);
         }
 
         public static long Count(SQLite store, string table)

@@ -131,14 +131,14 @@ namespace MySQLGlance.Engine
 
 
 
-            command.Parameters.AddWithValue("@date1", target.ToString("yyyy-MM-dd H:mm:ss"));
+            command.Parameters.AddWithValue("@date1", target.ToString("yyyy-MM-dd HH:mm:ss"));
 
             var myreader = command.ExecuteReader();
             myreader.Read();
             DateTime dt1 = myreader.GetDateTime(0);
             myreader.Close();
 
-            command.Parameters["@date1"].Value = target.AddMinutes(-15).ToString("yyyy-MM-dd H:mm:ss");
+            command.Parameters["@date1"].Value = target.AddMinutes(-15).ToString("yyyy-MM-dd HH:mm:ss");
             myreader = command.ExecuteReader();
             myreader.Read();
             DateTime dt2 = myreader.GetDateTime(0);
@@ -210,8 +210,8 @@ namespace MySQLGlance.Engine
                   "group by new.events having impact_percent>0\r\n" +
                   "order by impact_percent desc ", mysl.m_dbConnection);
 
-            command.Parameters.AddWithValue("@date1", lastdate.ToString("yyyy-MM-dd H:mm:ss"));
-            command.Parameters.AddWithValue("@date2", lastdate.AddMinutes(-15).ToString("yyyy-MM-dd H:mm:ss"));    // 15 minutes ago
+            command.Parameters.AddWithValue("@date1", lastdate.ToString("yyyy-MM-dd HH:mm:ss"));
+            command.Parameters.AddWithValue("@date2", lastdate.AddMinutes(-15).ToString("yyyy-MM-dd HH:mm:ss"));    // 15 minutes ago
 
             var myreader = command.ExecuteReader();
             DataTable result = new DataTable();
@@ -482,15 +482,15 @@ namespace MySQLGlance.Engine
             {
                 // If subtracting 30 minutes fails, the window falls back to the single instant
                 // lastdate.
-                command.Parameters.AddWithValue("@date1", lastdate.AddMinutes(-30).ToString("yyyy-MM-dd H:mm:ss"));
+                command.Parameters.AddWithValue("@date1", lastdate.AddMinutes(-30).ToString("yyyy-MM-dd HH:mm:ss"));
             }
             catch (Exception e)
             {
                 logger.Info("error in ViewAshChart :" + e.Message + " "+e.StackTrace);
-                command.Parameters.AddWithValue("@date1", lastdate.ToString("yyyy-MM-dd H:mm:ss"));
+                command.Parameters.AddWithValue("@date1", lastdate.ToString("yyyy-MM-dd HH:mm:ss"));
 
             }
-            command.Parameters.AddWithValue("@date2", lastdate.ToString("yyyy-MM-dd H:mm:ss"));
+            command.Parameters.AddWithValue("@date2", lastdate.ToString("yyyy-MM-dd HH:mm:ss"));
             var myreader = command.ExecuteReader();
             DataTable myDataTable = new DataTable();
             myDataTable.Load(myreader);
@@ -514,15 +514,15 @@ namespace MySQLGlance.Engine
 
             try
             {
-                command.Parameters.AddWithValue("@date1", target.AddMinutes(-30).ToString("yyyy-MM-dd H:mm:ss"));
+                command.Parameters.AddWithValue("@date1", target.AddMinutes(-30).ToString("yyyy-MM-dd HH:mm:ss"));
             }
             catch (Exception e)
             {
                 logger.Info("error in ViewAshChart with target :" + e.Message + " "+ e.StackTrace);
-                command.Parameters.AddWithValue("@date1", target.ToString("yyyy-MM-dd H:mm:ss"));
+                command.Parameters.AddWithValue("@date1", target.ToString("yyyy-MM-dd HH:mm:ss"));
 
             }
-            command.Parameters.AddWithValue("@date2", target.ToString("yyyy-MM-dd H:mm:ss"));
+            command.Parameters.AddWithValue("@date2", target.ToString("yyyy-MM-dd HH:mm:ss"));
             var myreader = command.ExecuteReader();
             DataTable myDataTable = new DataTable();
             myDataTable.Load(myreader);
@@ -545,15 +545,15 @@ namespace MySQLGlance.Engine
                     " @date1 and @date2 group by thd_id", mysl.m_dbConnection);
                 try
                 {
-                    command.Parameters.AddWithValue("@date1", target.AddMinutes(-1).ToString("yyyy-MM-dd H:mm:ss"));
+                    command.Parameters.AddWithValue("@date1", target.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"));
                 }
                 catch (Exception e)
                 {
                     logger.Info("error in ViewProcessList with target :" + e.Message + " " + e.StackTrace);
-                    command.Parameters.AddWithValue("@date1", target.ToString("yyyy-MM-dd H:mm:ss"));
+                    command.Parameters.AddWithValue("@date1", target.ToString("yyyy-MM-dd HH:mm:ss"));
 
                 }
-                command.Parameters.AddWithValue("@date2", target.ToString("yyyy-MM-dd H:mm:ss"));
+                command.Parameters.AddWithValue("@date2", target.ToString("yyyy-MM-dd HH:mm:ss"));
                 var myreader = command.ExecuteReader();
                 DataTable dt = new DataTable();
                 dt.Load(myreader);
@@ -585,15 +585,15 @@ namespace MySQLGlance.Engine
             try
             {
 
-                command.Parameters.AddWithValue("@date1", lastdate.AddMinutes(-1).ToString("yyyy-MM-dd H:mm:ss"));
+                command.Parameters.AddWithValue("@date1", lastdate.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"));
             }
             catch (Exception e)
             {
                 logger.Info("error in ViewProcessList :" + e.Message + " " + e.StackTrace);
-                command.Parameters.AddWithValue("@date1", lastdate.ToString("yyyy-MM-dd H:mm:ss"));
+                command.Parameters.AddWithValue("@date1", lastdate.ToString("yyyy-MM-dd HH:mm:ss"));
 
             }
-            command.Parameters.AddWithValue("@date2", lastdate.ToString("yyyy-MM-dd H:mm:ss"));
+            command.Parameters.AddWithValue("@date2", lastdate.ToString("yyyy-MM-dd HH:mm:ss"));
             var myreader = command.ExecuteReader();
             DataTable dt = new DataTable();
             dt.Load(myreader);
@@ -670,7 +670,7 @@ namespace MySQLGlance.Engine
                 var command = new SQLiteCommand("select sysdate from innodb_lock_waits " +
                    " order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1", mysl.m_dbConnection);
 
-                command.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd H:mm:ss"));
+                command.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
 
                 var dr = command.ExecuteReader();
                 dr.Read();
@@ -689,7 +689,7 @@ namespace MySQLGlance.Engine
                     "blocking_trx_id       ,      \r\n" +
                     "blocking_pid          ,      \r\n" +
                     "blocking_query     from innodb_lock_waits where  sysdate=@sysdate", mysl.m_dbConnection);
-                command2.Parameters.AddWithValue("@sysdate", dt.ToString("yyyy-MM-dd H:mm:ss"));
+                command2.Parameters.AddWithValue("@sysdate", dt.ToString("yyyy-MM-dd HH:mm:ss"));
 
                 DataTable myDataTable = new DataTable();
                 dr = command2.ExecuteReader();
@@ -919,7 +919,7 @@ namespace MySQLGlance.Engine
         public DateTime CheckTimeAvai(DateTime target)
         {
             var command = new SQLiteCommand("\r\nselect * from (\r\nselect sysdate,abs(strftime('%s',@mydate) - strftime('%s', sysdate)) date1 from metrics8\r\norder by abs(strftime('%s',@mydate) - strftime('%s', sysdate))\r\nlimit 1) where date1<=30", mysl.m_dbConnection);
-            command.Parameters.AddWithValue("@mydate",target.ToString("yyyy-MM-dd H:mm:ss"));
+            command.Parameters.AddWithValue("@mydate",target.ToString("yyyy-MM-dd HH:mm:ss"));
             var availability = command.ExecuteReader();
             if (availability.Read()) { 
                return availability.GetDateTime(0);

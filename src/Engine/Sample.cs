@@ -46,7 +46,7 @@ namespace MySQLGlance.Engine
                                                      , sl.m_dbConnection);
             // The target is sent as text and parsed by strftime, so this format must stay one that
             // SQLite can read as a date.
-            command.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd H:mm:ss"));
+            command.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
             SQLiteDataReader reader = command.ExecuteReader();
            
             while (reader.Read())
