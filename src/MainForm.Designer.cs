@@ -140,6 +140,7 @@ namespace MySQLGlance
             this.topGrid.Name = "topGrid";
             this.topGrid.ReadOnly = true;
             this.topGrid.TabIndex = 0;
+            this.topGrid.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.topGrid_CellDoubleClick);
             // 
             // waitsPage
             // 

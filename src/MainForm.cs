@@ -86,6 +86,22 @@ namespace MySQLGlance
             ShowViews(view.ViewTopStatement(time), view.ViewWaitEvent(time), view.ViewLock(time), view.ViewProcessList(time), view.ViewAshChart(time));
         }
 
+        private void topGrid_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex >= 0)
+            {
+                OpenStatement(e.RowIndex);
+            }
+        }
+
+        /// <summary>Opens the detail of the digest in that row of Top SQL.</summary>
+        internal StatementForm OpenStatement(int row)
+        {
+            var detail = new StatementForm(connection, view, (string)topGrid.Rows[row].Cells["digest"].Value);
+            detail.Show();
+            return detail;
+        }
+
         private void liveButton_Click(object sender, EventArgs e)
         {
             live = true;

@@ -1,7 +1,10 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
+using MySQLGlance.Engine;
 using Xunit;
 
 namespace MySQLGlance.Tests
@@ -40,6 +43,64 @@ namespace MySQLGlance.Tests
                     Assert.NotSame(liveTables[Array.IndexOf(grids, grid)], grid.DataSource);
                     Assert.NotEqual(0, grid.Rows.Count);
                 }
+            }
+        }
+
+        /// <summary>Runs a known statement on a table of the test database, samples, and opens its detail.</summary>
+        private static StatementForm OpenDetailOfTestStatement()
+        {
+            using (var client = Server.Open())
+            {
+                foreach (var sql in new[] { "create database if not exists glance_test", "use glance_test",
+                    "create table if not exists detail (id int primary key, v int)", "insert ignore into detail values (1, 0)",
+                    "select sleep(1) from detail where id = 1" })
+                {
+                    Server.Execute(client, sql);
+                }
+            }
+            var form = Program.CreateMainForm(Server.ConnectionString, Path.GetTempFileName());
+            form.Show();
+            var row = form.topGrid.Rows.Cast<DataGridViewRow>().First(r => ((string)r.Cells["query"].Value).ToLower().Contains("sleep"));
+            return form.OpenStatement(row.Index);
+        }
+
+        [Fact]
+        public void StatementDetailShowsDatabaseTextAndSummary()
+        {
+            using (var detail = OpenDetailOfTestStatement())
+            {
+                Assert.Equal("Database: glance_test", detail.dbLabel.Text);
+                Assert.Contains("detail", detail.sqlTextBox.Text);
+                var summary = ((DataTable)detail.summaryGrid.DataSource).Rows.Cast<DataRow>();
+                Assert.True(Convert.ToInt64(summary.Single(r => (string)r["variable"] == "COUNT_STAR")["value"]) >= 1);
+            }
+            using (var connection = Server.Open())
+            {
+                var view = new PerfView(connection, null);
+                Assert.Equal("", view.GetSQLText("no such digest"));
+                Assert.Equal("", view.GetDBName("no such digest"));
+                Assert.Null(view.GetSQLSummary2("no such digest"));
+            }
+        }
+
+        [Fact]
+        public void ExplainShowsThePlanInTheStatementsDatabaseOrTheServersError()
+        {
+            using (var detail = OpenDetailOfTestStatement())
+            {
+                string digestText = detail.sqlTextBox.Text;
+                detail.sqlTextBox.Text = "select * from detail where id = 1";
+                detail.explainButton.PerformClick();
+                Assert.Contains("select_type: SIMPLE", detail.planTextBox.Text);
+                Assert.Contains("table: detail", detail.planTextBox.Text);
+
+                detail.sqlTextBox.Text = digestText;
+                detail.explainButton.PerformClick();
+                Assert.Equal("Parameter index is out of range.", detail.planTextBox.Text);
+
+                detail.sqlTextBox.Text = "select * from no_such_table where id = 1";
+                detail.explainButton.PerformClick();
+                Assert.Contains("no_such_table' doesn't exist", detail.planTextBox.Text);
             }
         }
     }
