@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -16,7 +15,7 @@ namespace MySQLGlance.Tests
         public void SamplingFillsTheLiveViewsAndShowGoesToHistory()
         {
             using (var other = Server.Open())
-            using (var form = Program.CreateMainForm(Server.ConnectionString, Path.GetTempFileName()))
+            using (var form = Program.CreateMainForm(Server.ConnectionString, Server.NewHistoryFile()))
             {
                 Server.Execute(other, "select 1");
                 DateTime firstTick = DateTime.Now;
@@ -58,7 +57,7 @@ namespace MySQLGlance.Tests
                     Server.Execute(client, sql);
                 }
             }
-            var form = Program.CreateMainForm(Server.ConnectionString, Path.GetTempFileName());
+            var form = Program.CreateMainForm(Server.ConnectionString, Server.NewHistoryFile());
             form.Show();
             var row = form.topGrid.Rows.Cast<DataGridViewRow>().First(r => ((string)r.Cells["query"].Value).ToLower().Contains("sleep"));
             return form.OpenStatement(row.Index);

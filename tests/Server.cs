@@ -24,9 +24,14 @@ namespace MySQLGlance.Tests
             new MySqlCommand(sql, connection).ExecuteNonQuery();
         }
 
+        public static string NewHistoryFile()
+        {
+            return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        }
+
         public static SQLite NewStore()
         {
-            return new SQLite(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite"));
+            return new SQLite(NewHistoryFile());
         }
 
         /// <summary>A time of the test day, before 10 o'clock where the format of the look-ups matters.</summary>
