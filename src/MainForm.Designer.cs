@@ -235,7 +235,7 @@ namespace MySQLGlance
         internal System.Windows.Forms.Label loadLabel;
         internal System.Windows.Forms.DateTimePicker timePicker;
         internal System.Windows.Forms.Button showButton;
-        private System.Windows.Forms.Button liveButton;
+        internal System.Windows.Forms.Button liveButton;
         internal System.Windows.Forms.Label statusLabel;
         private System.Windows.Forms.TabControl tabs;
         private System.Windows.Forms.TabPage topPage;

@@ -49,7 +49,7 @@ namespace MySQLGlance
 
         private void ShowLive()
         {
-            ShowLoad(DateTime.Now);
+            ShowLoad(view.GetLastDate("metrics8"));
             ShowViews(view.ViewTopStatement(), view.ViewWaitEvent(), view.ViewLock(), view.ViewProcessList(), view.ViewAshChart());
         }
 

@@ -42,6 +42,10 @@ namespace MySQLGlance.Tests
                     Assert.NotSame(liveTables[Array.IndexOf(grids, grid)], grid.DataSource);
                     Assert.NotEqual(0, grid.Rows.Count);
                 }
+
+                Thread.Sleep(10000);
+                form.liveButton.PerformClick();
+                Assert.Matches(@"^TPS [\d.]+ .*Threads connected [1-9]", form.loadLabel.Text);
             }
         }
 
