@@ -63,7 +63,7 @@ namespace MySQLGlance.Tests
             }
             var form = Program.CreateMainForm(Server.ConnectionString, Server.NewHistoryFile());
             form.Show();
-            var row = form.topGrid.Rows.Cast<DataGridViewRow>().First(r => ((string)r.Cells["query"].Value).ToLower().Contains("sleep"));
+            var row = form.topGrid.Rows.Cast<DataGridViewRow>().First(r => ((string)r.Cells["query"].Value).ToLower().Contains("sleep` (?) from `detail`"));
             return form.OpenStatement(row.Index);
         }
 
