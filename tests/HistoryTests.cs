@@ -87,9 +87,9 @@ namespace MySQLGlance.Tests
         [Fact]
         public void LockWaitsAtATimeAreShownWithinTwoMinutesOnly()
         {
-            Save(view, "innodb_lock_waits",
-                "locked_table,locked_index,locked_type,waiting_trx_id,waiting_pid,waiting_query,blocking_trx_id,blocking_pid,blocking_query,sysdate",
-                new object[] { "`t`.`locks`", "PRIMARY", "RECORD", "11", 7L, "update locks", "10", 6L, "", At("09:00:00") });
+            const string columns = "locked_table,locked_index,locked_type,waiting_trx_id,waiting_pid,waiting_query,blocking_trx_id,blocking_pid,blocking_query,sysdate";
+            Save(view, "innodb_lock_waits", columns, new object[] { "`t`.`locks`", "PRIMARY", "RECORD", "13", 9L, "update locks", "12", 8L, "", At("09:10:00") });
+            Save(view, "innodb_lock_waits", columns, new object[] { "`t`.`locks`", "PRIMARY", "RECORD", "11", 7L, "update locks", "10", 6L, "", At("09:00:00") });
 
             Assert.Equal(7L, view.ViewLock(At("09:01:30")).Rows[0]["waiting_pid"]);
             Assert.Null(view.ViewLock(At("09:02:30")));
@@ -107,6 +107,7 @@ namespace MySQLGlance.Tests
 
             var sessions = view.ViewProcessList(At("09:00:30"));
             Assert.Equal(new[] { 3L, 4L }, sessions.Rows.Cast<DataRow>().Select(r => (long)r["thread_id"]).OrderBy(x => x));
+            Assert.Equal(2, view.ViewProcessList().Rows.Count);
         }
 
         [Fact]
@@ -126,6 +127,7 @@ namespace MySQLGlance.Tests
 
             var chart = view.ViewAshChart(At("09:01:30"));
             Assert.Equal(2L, chart.Rows[0]["cnt"]);
+            Assert.Equal(chart.Rows.Count, view.ViewAshChart().Rows.Count);
             var pivot = PerfView.GenerateTransposedTable1(chart);
             Assert.Equal(new object[] { "09:00", "2", "1" }, pivot.Rows[0].ItemArray);
             Assert.Equal(new object[] { "09:01", "1", DBNull.Value }, pivot.Rows[1].ItemArray);
