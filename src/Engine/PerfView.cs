@@ -744,7 +744,16 @@ namespace MySQLGlance.Engine
             SQLiteCommand command = new SQLiteCommand("begin", mysl.m_dbConnection);
             command.ExecuteNonQuery();
             command = new SQLiteCommand(mySQL, mysl.m_dbConnection);
-            ExecuteSQL(dt, command);
+            try
+            {
+                ExecuteSQL(dt, command);
+            }
+            catch (Exception)
+            {
+                command.Dispose();
+                new SQLiteCommand("rollback", mysl.m_dbConnection).ExecuteNonQuery();
+                throw;
+            }
             command = new SQLiteCommand("end", mysl.m_dbConnection);
             command.ExecuteNonQuery();
             logger.Info("table " + targetname +" sync " + dt.Rows.Count.ToString()+ " rows");
