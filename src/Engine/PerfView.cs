@@ -41,6 +41,10 @@ namespace MySQLGlance.Engine
             {
                 return new DateTime(0);
             }
+            finally
+            {
+                myreader.Close();
+            }
         }
 
         /// <summary>
@@ -675,6 +679,7 @@ namespace MySQLGlance.Engine
                 var dr = command.ExecuteReader();
                 dr.Read();
                 DateTime dt = dr.GetDateTime(0);
+                dr.Close();
                 if ((target - dt).TotalMinutes > 2 || (dt - target).TotalMinutes > 2)
                 {
                     return null;
@@ -894,6 +899,10 @@ namespace MySQLGlance.Engine
                 lastEndtime = new DateTime(0);
                 logger.Warn("error in GetAsh get lastdate, now using datetime(0)" + e.Message + " " + e.StackTrace);
             }
+            finally
+            {
+                mysqlitereader.Close();
+            }
 
 
 
@@ -929,9 +938,11 @@ namespace MySQLGlance.Engine
         {
             var command = new SQLiteCommand("\r\nselect * from (\r\nselect sysdate,abs(strftime('%s',@mydate) - strftime('%s', sysdate)) date1 from metrics8\r\norder by abs(strftime('%s',@mydate) - strftime('%s', sysdate))\r\nlimit 1) where date1<=30", mysl.m_dbConnection);
             command.Parameters.AddWithValue("@mydate",target.ToString("yyyy-MM-dd HH:mm:ss"));
-            var availability = command.ExecuteReader();
-            if (availability.Read()) { 
-               return availability.GetDateTime(0);
+            using (var availability = command.ExecuteReader())
+            {
+                if (availability.Read()) { 
+                   return availability.GetDateTime(0);
+                }
             }
 
             return new DateTime(0);

@@ -108,6 +108,7 @@ namespace MySQLGlance.Engine
 
 
             }
+            reader.Close();
 
 
         }
