@@ -146,16 +146,17 @@ namespace MySQLGlance.Tests
         public void ASnapshotThatCannotBeWrittenLeavesTheNextOneToBeSaved()
         {
             var file = NewHistoryFile();
-            var sampler = new SQLite(file);
+            var history = new SQLite(file);
+            var sampler = new PerfView(null, history);
             var otherWriter = new SQLite(file).m_dbConnection;
             const string columns = "variable_name,variable_value,sysdate";
 
             new System.Data.SQLite.SQLiteCommand("begin immediate", otherWriter).ExecuteNonQuery();
-            Assert.ThrowsAny<Exception>(() => Save(new PerfView(null, sampler), "metrics8", columns, new object[] { "questions", "1", At("09:00:00") }));
+            Assert.ThrowsAny<Exception>(() => Save(sampler, "metrics8", columns, new object[] { "questions", "1", At("09:00:00") }));
             new System.Data.SQLite.SQLiteCommand("end", otherWriter).ExecuteNonQuery();
 
-            Save(new PerfView(null, sampler), "metrics8", columns, new object[] { "questions", "2", At("09:00:10") });
-            Assert.Equal(1L, Count(sampler, "metrics8"));
+            Save(sampler, "metrics8", columns, new object[] { "questions", "2", At("09:00:10") });
+            Assert.Equal(1L, Count(history, "metrics8"));
         }
 
         [Fact]
