@@ -69,12 +69,12 @@ namespace MySQLGlance
             waitsGrid.DataSource = waits;
             locksGrid.DataSource = locks;
             sessionsGrid.DataSource = sessions;
-            ashGrid.DataSource = ash == null ? null : PerfView.GenerateTransposedTable1(ash);
+            ashGrid.DataSource = ash == null ? null : PerfView.PivotEventsByTime(ash);
         }
 
         private void showButton_Click(object sender, EventArgs e)
         {
-            DateTime time = view.CheckTimeAvai(timePicker.Value);
+            DateTime time = view.CheckTimeAvailable(timePicker.Value);
             if (time == new DateTime(0))
             {
                 statusLabel.Text = "No snapshot lies within 30 s of " + timePicker.Value.ToString("yyyy-MM-dd HH:mm:ss");

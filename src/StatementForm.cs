@@ -21,8 +21,8 @@ namespace MySQLGlance
             Text = "Statement " + digest;
             dbLabel.Text = "Database: " + database;
             sqlTextBox.Text = view.GetSQLText(digest);
-            summaryGrid.DataSource = view.GetSQLSummary2(digest);
-            sampleTextBox.Text = view.GetSQLSummary1(digest);
+            summaryGrid.DataSource = view.GetSQLSummaryTable(digest);
+            sampleTextBox.Text = view.GetSQLSummaryText(digest);
         }
 
         /// <summary>

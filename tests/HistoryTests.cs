@@ -128,7 +128,7 @@ namespace MySQLGlance.Tests
             var chart = view.ViewAshChart(At("09:01:30"));
             Assert.Equal(2L, chart.Rows[0]["cnt"]);
             Assert.Equal(chart.Rows.Count, view.ViewAshChart().Rows.Count);
-            var pivot = PerfView.GenerateTransposedTable1(chart);
+            var pivot = PerfView.PivotEventsByTime(chart);
             Assert.Equal(new object[] { "09:00", "2", "1" }, pivot.Rows[0].ItemArray);
             Assert.Equal(new object[] { "09:01", "1", DBNull.Value }, pivot.Rows[1].ItemArray);
         }
@@ -138,8 +138,8 @@ namespace MySQLGlance.Tests
         {
             SaveMetrics("09:05:00", "1", "0", "0", "0", "0", "1", "1");
 
-            Assert.Equal(At("09:05:00"), view.CheckTimeAvai(At("09:05:20")));
-            Assert.Equal(new DateTime(0), view.CheckTimeAvai(At("09:06:00")));
+            Assert.Equal(At("09:05:00"), view.CheckTimeAvailable(At("09:05:20")));
+            Assert.Equal(new DateTime(0), view.CheckTimeAvailable(At("09:06:00")));
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace MySQLGlance.Tests
                 var view = new PerfView(connection, null);
                 Assert.Equal("", view.GetSQLText("no such digest"));
                 Assert.Equal("", view.GetDBName("no such digest"));
-                Assert.Null(view.GetSQLSummary2("no such digest"));
+                Assert.Null(view.GetSQLSummaryTable("no such digest"));
             }
         }
 

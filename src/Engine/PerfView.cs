@@ -53,7 +53,7 @@ namespace MySQLGlance.Engine
         /// {A=2,B=1} and 10:01 {A=3,B=DBNull}. It requires time and event_name as strings and cnt
         /// as long.
         /// </summary>
-        public static DataTable GenerateTransposedTable1(DataTable inputTable)
+        public static DataTable PivotEventsByTime(DataTable inputTable)
         {
             DataTable outputTable = new DataTable();
 
@@ -325,7 +325,7 @@ namespace MySQLGlance.Engine
         /// Timer columns are divided by 1e12 to give seconds. The digest row is returned as
         /// variable/value pairs, or null on failure or no match.
         /// </summary>
-        public DataTable GetSQLSummary2(string digest)
+        public DataTable GetSQLSummaryTable(string digest)
         {
            
             try
@@ -376,7 +376,7 @@ namespace MySQLGlance.Engine
         /// Same digest summary plus the sample query, as "name: value" lines. The result is an
         /// empty string on failure or no match.
         /// </summary>
-        public string GetSQLSummary1(string digest)
+        public string GetSQLSummaryText(string digest)
         {
             try {
             var command = new MySqlCommand("select\r\n  "+
@@ -411,7 +411,7 @@ namespace MySQLGlance.Engine
                 "QUERY_SAMPLE_SEEN                    ,\r\n  " +
                 "QUERY_SAMPLE_TIMER_WAIT/1000000000000          QUERY_SAMPLE_TIMER_WAIT     from  performance_schema.events_statements_summary_by_digest  where digest=@digest", myc);
             command.Parameters.AddWithValue("@digest", digest);
-            return RowtoString(GetMyData(command));
+            return RowToString(GetMyData(command));
             }
             catch (Exception e)
             {
@@ -425,7 +425,7 @@ namespace MySQLGlance.Engine
         /// <summary>
         /// Only the first row is rendered. An empty table gives "".
         /// </summary>
-        public string RowtoString(DataTable dt)
+        public string RowToString(DataTable dt)
         {
             StringBuilder sb = new StringBuilder();
             // a table is returned, convert it
@@ -927,14 +927,14 @@ namespace MySQLGlance.Engine
         /// </summary>
         public string GetExecutionPlan(string query)
         {
-            return RowtoString(GetMyData("explain " + query));
+            return RowToString(GetMyData("explain " + query));
         }
 
         /// <summary>
         /// Returns the metrics8 snapshot time nearest to target when it lies within 30 seconds of
         /// it. Otherwise it returns DateTime(0).
         /// </summary>
-        public DateTime CheckTimeAvai(DateTime target)
+        public DateTime CheckTimeAvailable(DateTime target)
         {
             var command = new SQLiteCommand("\r\nselect * from (\r\nselect sysdate,abs(strftime('%s',@mydate) - strftime('%s', sysdate)) date1 from metrics8\r\norder by abs(strftime('%s',@mydate) - strftime('%s', sysdate))\r\nlimit 1) where date1<=30", mysl.m_dbConnection);
             command.Parameters.AddWithValue("@mydate",target.ToString("yyyy-MM-dd HH:mm:ss"));
