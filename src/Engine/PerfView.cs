@@ -16,18 +16,18 @@ namespace MySQLGlance.Engine
     {
         private static Logger logger = LogManager.GetCurrentClassLogger();
 
-        private MySqlConnection myc;
-        private SQLite mysl;
+        private MySqlConnection connection;
+        private SQLite store;
 
-        public PerfView(MySqlConnection theconnection,SQLite thesl)
+        public PerfView(MySqlConnection connection,SQLite store)
         {
-            myc = theconnection;
-            mysl = thesl;
+            this.connection = connection;
+            this.store = store;
         }
 
         public DateTime GetLastDate(string tableName)
         {
-            var lastdatecommand = new SQLiteCommand("select max(sysdate) from " + tableName, mysl.m_dbConnection);
+            var lastdatecommand = new SQLiteCommand("select max(sysdate) from " + tableName, store.m_dbConnection);
             var myreader = lastdatecommand.ExecuteReader();
             try
             {
@@ -131,7 +131,7 @@ namespace MySQLGlance.Engine
             // get current snapshot
 
             command = new SQLiteCommand("select sysdate from waits_global_by_latency " +
-                "  order by abs(strftime('%s',@date1) - strftime('%s', sysdate)) limit 1", mysl.m_dbConnection);
+                "  order by abs(strftime('%s',@date1) - strftime('%s', sysdate)) limit 1", store.m_dbConnection);
 
 
 
@@ -159,7 +159,7 @@ namespace MySQLGlance.Engine
                 " impact_percent from\r\n(select * from waits_global_by_latency where sysdate=@date1) new LEFT JOIN\r\n" +
                 "(select * from waits_global_by_latency where sysdate=@date2) old\r\non new.events=old.events\r\n" +
                 "group by new.events having impact_percent>0\r\n" +
-                "order by impact_percent desc ", mysl.m_dbConnection);
+                "order by impact_percent desc ", store.m_dbConnection);
 
 
             command.Parameters.AddWithValue("@date1", dt1);
@@ -212,7 +212,7 @@ namespace MySQLGlance.Engine
                   "(select sysdate from waits_global_by_latency   order by" +
                   " abs(strftime('%s',@date2) - strftime('%s', sysdate)) limit 1) ) old\r\non new.events=old.events\r\n" +
                   "group by new.events having impact_percent>0\r\n" +
-                  "order by impact_percent desc ", mysl.m_dbConnection);
+                  "order by impact_percent desc ", store.m_dbConnection);
 
             command.Parameters.AddWithValue("@date1", lastdate.ToString("yyyy-MM-dd HH:mm:ss"));
             command.Parameters.AddWithValue("@date2", lastdate.AddMinutes(-15).ToString("yyyy-MM-dd HH:mm:ss"));    // 15 minutes ago
@@ -283,7 +283,7 @@ namespace MySQLGlance.Engine
         {
             try
             {
-                var command = new MySqlCommand("select query sqltext from sys.x$statement_analysis where digest=@digest", myc);
+                var command = new MySqlCommand("select query sqltext from sys.x$statement_analysis where digest=@digest", connection);
                 command.Parameters.AddWithValue("@digest", digest);
                 return (string)GetMyData(command).Rows[0]["sqltext"];
             }
@@ -307,7 +307,7 @@ namespace MySQLGlance.Engine
         {
             try
             {
-                var command = new MySqlCommand("select db from sys.x$statement_analysis where digest=@digest", myc);
+                var command = new MySqlCommand("select db from sys.x$statement_analysis where digest=@digest", connection);
                 command.Parameters.AddWithValue("@digest", digest);
                 return (string)GetMyData(command).Rows[0]["db"];
             }
@@ -357,7 +357,7 @@ namespace MySQLGlance.Engine
                 "SUM_NO_INDEX_USED                    ,\r\n  " +
                 "SUM_NO_GOOD_INDEX_USED               ,\r\n  " +
                 "FIRST_SEEN                           ,\r\n  " +
-                "LAST_SEEN\r\nfrom  performance_schema.events_statements_summary_by_digest  where digest=@digest", myc);
+                "LAST_SEEN\r\nfrom  performance_schema.events_statements_summary_by_digest  where digest=@digest", connection);
                 command.Parameters.AddWithValue("@digest", digest);
 
                 return ConvertTable(GetMyData(command));
@@ -409,7 +409,7 @@ namespace MySQLGlance.Engine
                 "LAST_SEEN                            ,\r\n  " +
                 "QUERY_SAMPLE_TEXT                    ,\r\n  " +
                 "QUERY_SAMPLE_SEEN                    ,\r\n  " +
-                "QUERY_SAMPLE_TIMER_WAIT/1000000000000          QUERY_SAMPLE_TIMER_WAIT     from  performance_schema.events_statements_summary_by_digest  where digest=@digest", myc);
+                "QUERY_SAMPLE_TIMER_WAIT/1000000000000          QUERY_SAMPLE_TIMER_WAIT     from  performance_schema.events_statements_summary_by_digest  where digest=@digest", connection);
             command.Parameters.AddWithValue("@digest", digest);
             return RowToString(GetMyData(command));
             }
@@ -480,7 +480,7 @@ namespace MySQLGlance.Engine
 
             var command = new SQLiteCommand("select event_name,count(*)/6 cnt,strftime('%H:%M', sysdate) time from ash "+
                 " where sysdate between @date1 and @date2 group by event_name,strftime('%Y-%m-%d %H:%M',sysdate) " +
-                "  order by time,event_name asc ", mysl.m_dbConnection);
+                "  order by time,event_name asc ", store.m_dbConnection);
 
             try
             {
@@ -514,7 +514,7 @@ namespace MySQLGlance.Engine
 
             var command = new SQLiteCommand("select event_name,count(*)/6 cnt,strftime('%H:%M', sysdate) time from ash " +
                 " where sysdate between @date1 and @date2 group by event_name,strftime('%Y-%m-%d %H:%M',sysdate) " +
-                "  order by time,event_name asc ", mysl.m_dbConnection);
+                "  order by time,event_name asc ", store.m_dbConnection);
 
             try
             {
@@ -546,7 +546,7 @@ namespace MySQLGlance.Engine
             {
                 var command = new SQLiteCommand("select thd_id thread_id,conn_id connection_id, user,db,state,command,current_statement,last_statement,max(time) time " +
                     "   from session where user!='event_scheduler' and ( command!='Sleep' or last_statement like 'flush%' or current_statement like 'flush%') and sysdate between "+
-                    " @date1 and @date2 group by thd_id", mysl.m_dbConnection);
+                    " @date1 and @date2 group by thd_id", store.m_dbConnection);
                 try
                 {
                     command.Parameters.AddWithValue("@date1", target.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"));
@@ -585,7 +585,7 @@ namespace MySQLGlance.Engine
             }
             var command = new SQLiteCommand("select thd_id thread_id,conn_id connection_id, user,db,state,command,current_statement,last_statement,max(time) time " +
                 "   from session where user!='event_scheduler' and ( command!='Sleep' or last_statement like 'flush%' or current_statement like 'flush%') and sysdate between "+
-                " @date1 and @date2 group by thd_id", mysl.m_dbConnection);
+                " @date1 and @date2 group by thd_id", store.m_dbConnection);
             try
             {
 
@@ -634,7 +634,7 @@ namespace MySQLGlance.Engine
             var command = new SQLiteCommand("select digest,query,elapsed,case full_scan when '*' then 'yes' else 'no' end as full_scan" +
                 ",exec_count,rows_sent_avg," +
                 "rows_examined_avg,rows_affected_avg from statement_analysis where  sysdate=" +
-                "(select sysdate from statement_analysis order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1)", mysl.m_dbConnection);
+                "(select sysdate from statement_analysis order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1)", store.m_dbConnection);
             command.Parameters.AddWithValue("@sysdate", target);
 
             var myreader = command.ExecuteReader();
@@ -652,7 +652,7 @@ namespace MySQLGlance.Engine
             }
             var command = new SQLiteCommand("select digest,query,elapsed,case full_scan when '*' then 'yes' else 'no' end as full_scan" +
                 ",exec_count,rows_sent_avg," +
-                "rows_examined_avg,rows_affected_avg from statement_analysis where sysdate=@date1", mysl.m_dbConnection);
+                "rows_examined_avg,rows_affected_avg from statement_analysis where sysdate=@date1", store.m_dbConnection);
             command.Parameters.AddWithValue("@date1", lastdate);
 
             var myreader = command.ExecuteReader();
@@ -672,7 +672,7 @@ namespace MySQLGlance.Engine
             try
             {
                 var command = new SQLiteCommand("select sysdate from innodb_lock_waits " +
-                   " order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1", mysl.m_dbConnection);
+                   " order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1", store.m_dbConnection);
 
                 command.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
 
@@ -693,7 +693,7 @@ namespace MySQLGlance.Engine
                     "waiting_query         ,      \r\n" +
                     "blocking_trx_id       ,      \r\n" +
                     "blocking_pid          ,      \r\n" +
-                    "blocking_query     from innodb_lock_waits where  sysdate=@sysdate", mysl.m_dbConnection);
+                    "blocking_query     from innodb_lock_waits where  sysdate=@sysdate", store.m_dbConnection);
                 command2.Parameters.AddWithValue("@sysdate", dt.ToString("yyyy-MM-dd HH:mm:ss"));
 
                 DataTable myDataTable = new DataTable();
@@ -723,7 +723,7 @@ namespace MySQLGlance.Engine
                 return null;
             }
             var command = new SQLiteCommand("select   \r\nlocked_table,       \r\nlocked_index          ,      \r\nlocked_type           ,      \r\nwaiting_trx_id        ,      \r\nwaiting_pid           ,      \r\nwaiting_query         ,      \r\nblocking_trx_id       ,      \r\nblocking_pid          ,      \r\nblocking_query " +
-                " from innodb_lock_waits where sysdate=@date1", mysl.m_dbConnection);
+                " from innodb_lock_waits where sysdate=@date1", store.m_dbConnection);
             command.Parameters.AddWithValue("@date1", lastdate);
 
             var dr = command.ExecuteReader();
@@ -745,10 +745,10 @@ namespace MySQLGlance.Engine
         /// </summary>
         public void SaveData(DataTable dt, string targetname)
         {
-             string mySQL = BuildInsertSQL(dt, targetname);
-            SQLiteCommand command = new SQLiteCommand("begin", mysl.m_dbConnection);
+             string insertSQL = BuildInsertSQL(dt, targetname);
+            SQLiteCommand command = new SQLiteCommand("begin", store.m_dbConnection);
             command.ExecuteNonQuery();
-            command = new SQLiteCommand(mySQL, mysl.m_dbConnection);
+            command = new SQLiteCommand(insertSQL, store.m_dbConnection);
             try
             {
                 ExecuteSQL(dt, command);
@@ -756,10 +756,10 @@ namespace MySQLGlance.Engine
             catch (Exception)
             {
                 command.Dispose();
-                new SQLiteCommand("rollback", mysl.m_dbConnection).ExecuteNonQuery();
+                new SQLiteCommand("rollback", store.m_dbConnection).ExecuteNonQuery();
                 throw;
             }
-            command = new SQLiteCommand("end", mysl.m_dbConnection);
+            command = new SQLiteCommand("end", store.m_dbConnection);
             command.ExecuteNonQuery();
             logger.Info("table " + targetname +" sync " + dt.Rows.Count.ToString()+ " rows");
             }
@@ -879,7 +879,7 @@ namespace MySQLGlance.Engine
         public DataTable GetAsh()
         {
             // only get new data
-            var command = new SQLiteCommand("select max(end_time) from ash", mysl.m_dbConnection);
+            var command = new SQLiteCommand("select max(end_time) from ash", store.m_dbConnection);
             var mysqlitereader = command.ExecuteReader();
             DateTime lastEndtime;
             try
@@ -914,7 +914,7 @@ namespace MySQLGlance.Engine
                 "   start_time     ,\r\n   end_time   ,\r\n   sysdate    from" +
                 " (select *, DATE_SUB(NOW(), INTERVAL (SELECT VARIABLE_VALUE FROM performance_schema.global_status WHERE VARIABLE_NAME='UPTIME') - TIMER_START*10e-13 second) AS" +
                 " start_time,DATE_SUB(NOW(), INTERVAL (SELECT VARIABLE_VALUE FROM performance_schema.global_status WHERE VARIABLE_NAME='UPTIME') - timer_end*10e-13 second) AS " +
-                " end_time, now() sysdate from performance_schema.events_statements_current) esc where esc.end_time > @lastEndtime", myc);
+                " end_time, now() sysdate from performance_schema.events_statements_current) esc where esc.end_time > @lastEndtime", connection);
             ashcommand.Parameters.AddWithValue("@lastEndtime", lastEndtime);
 
             return GetMyData(ashcommand);
@@ -936,7 +936,7 @@ namespace MySQLGlance.Engine
         /// </summary>
         public DateTime CheckTimeAvailable(DateTime target)
         {
-            var command = new SQLiteCommand("\r\nselect * from (\r\nselect sysdate,abs(strftime('%s',@mydate) - strftime('%s', sysdate)) date1 from metrics8\r\norder by abs(strftime('%s',@mydate) - strftime('%s', sysdate))\r\nlimit 1) where date1<=30", mysl.m_dbConnection);
+            var command = new SQLiteCommand("\r\nselect * from (\r\nselect sysdate,abs(strftime('%s',@mydate) - strftime('%s', sysdate)) date1 from metrics8\r\norder by abs(strftime('%s',@mydate) - strftime('%s', sysdate))\r\nlimit 1) where date1<=30", store.m_dbConnection);
             command.Parameters.AddWithValue("@mydate",target.ToString("yyyy-MM-dd HH:mm:ss"));
             using (var availability = command.ExecuteReader())
             {
@@ -949,7 +949,7 @@ namespace MySQLGlance.Engine
         }
         public DataTable GetMyData(string thesql)
         {
-            return GetMyData(new MySqlCommand(thesql, myc));
+            return GetMyData(new MySqlCommand(thesql, connection));
         }
 
         /// <summary>

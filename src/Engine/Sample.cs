@@ -33,7 +33,7 @@ namespace MySQLGlance.Engine
 
 
 
-        public Sample(SQLite sl, DateTime target)
+        public Sample(SQLite store, DateTime target)
         {
             // Picks the single stored sysdate nearest to the target by absolute seconds
             // difference, then sums every row at that sysdate per name. Duplicate rows for one
@@ -43,7 +43,7 @@ namespace MySQLGlance.Engine
                                                          " sysdate=(select sysdate from metrics8 " +
                                                           " order by abs(strftime('%s',@sysdate) - strftime('%s', sysdate)) limit 1) " +
                                                           " group by name,sysdate"
-                                                     , sl.m_dbConnection);
+                                                     , store.m_dbConnection);
             // The target is sent as text and parsed by strftime, so this format must stay one that
             // SQLite can read as a date.
             command.Parameters.AddWithValue("@sysdate", target.ToString("yyyy-MM-dd HH:mm:ss"));
