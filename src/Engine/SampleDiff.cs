@@ -39,21 +39,21 @@ namespace MySQLGlance.Engine
             {
                 return;
             }
-            handler_commit = myround(((decimal)ms1.handler_commit - (decimal)ms2.handler_commit) / (decimal)v_sampl_time);
-            handler_rollback = myround(((decimal)ms1.handler_rollback - (decimal)ms2.handler_rollback) / (decimal)v_sampl_time);
-            questions = myround(((decimal)ms1.questions - (decimal)ms2.questions) / (decimal)v_sampl_time);
-            os_data_fsyncs = myround(((decimal)ms1.os_data_fsyncs - (decimal)ms2.os_data_fsyncs) / (decimal)v_sampl_time);
-            os_data_reads = myround(((decimal)ms1.os_data_reads - (decimal)ms2.os_data_reads) / (decimal)v_sampl_time);
-            os_data_writes = myround(((decimal)ms1.os_data_writes - (decimal)ms2.os_data_writes) / (decimal)v_sampl_time);
-            dml_deletes = myround(((decimal)ms1.dml_deletes - (decimal)ms2.dml_deletes) / (decimal)v_sampl_time);
-            dml_inserts = myround(((decimal)ms1.dml_inserts - (decimal)ms2.dml_inserts) / (decimal)v_sampl_time);
-            dml_updates = myround(((decimal)ms1.dml_updates - (decimal)ms2.dml_updates) / (decimal)v_sampl_time);
+            handler_commit = myround((ms1.handler_commit - ms2.handler_commit) / v_sampl_time);
+            handler_rollback = myround((ms1.handler_rollback - ms2.handler_rollback) / v_sampl_time);
+            questions = myround((ms1.questions - ms2.questions) / v_sampl_time);
+            os_data_fsyncs = myround((ms1.os_data_fsyncs - ms2.os_data_fsyncs) / v_sampl_time);
+            os_data_reads = myround((ms1.os_data_reads - ms2.os_data_reads) / v_sampl_time);
+            os_data_writes = myround((ms1.os_data_writes - ms2.os_data_writes) / v_sampl_time);
+            dml_deletes = myround((ms1.dml_deletes - ms2.dml_deletes) / v_sampl_time);
+            dml_inserts = myround((ms1.dml_inserts - ms2.dml_inserts) / v_sampl_time);
+            dml_updates = myround((ms1.dml_updates - ms2.dml_updates) / v_sampl_time);
             // Converts log bytes to MiB per second, for example 10485760 bytes over 5 s gives 2.0.
-            innodb_os_log_written =  myround((((decimal)ms1.innodb_os_log_written - (decimal)ms2.innodb_os_log_written) / 1048576) / (decimal)v_sampl_time);
+            innodb_os_log_written =  myround((ms1.innodb_os_log_written - ms2.innodb_os_log_written) / 1048576 / v_sampl_time);
             // Built from the already rounded commit and rollback rates, so it can differ from
             // rounding the raw total.
-            tps = myround(handler_commit + (handler_rollback));
-            iops = myround((os_data_reads + os_data_writes));
+            tps = myround(handler_commit + handler_rollback);
+            iops = myround(os_data_reads + os_data_writes);
             innodb_buffer_pool_read_requests = myround((ms1.innodb_buffer_pool_read_requests - ms2.innodb_buffer_pool_read_requests) / v_sampl_time);
             // Gauges, not counters, so the later value is taken as is.
             threads_connected = ms1.threads_connected;
