@@ -178,9 +178,7 @@ namespace MySQLGlance.Engine
             // "io". A name without '/' throws IndexOutOfRangeException.
             for (int i = 0; i < result.Rows.Count; i++)
             {
-                string str2 = (string)result.Rows[i]["events"];
-                str2 = str2.Split('/')[1];
-                result.Rows[i]["wait_class"] = str2;
+                result.Rows[i]["wait_class"] = ((string)result.Rows[i]["events"]).Split('/')[1];
             }
           
 
@@ -227,9 +225,7 @@ namespace MySQLGlance.Engine
 
             for (int i = 0; i < result.Rows.Count; i++)
             {
-                string str2 = (string)result.Rows[i]["events"];
-                str2 = str2.Split('/')[1];
-                result.Rows[i]["wait_class"] = str2;
+                result.Rows[i]["wait_class"] = ((string)result.Rows[i]["events"]).Split('/')[1];
             }
            
 
@@ -249,13 +245,12 @@ namespace MySQLGlance.Engine
             // Add columns by looping rows
 
             // Header row's first column is same as in inputTable
-            outputTable.Columns.Add(inputTable.Columns[0].ColumnName.ToString());
+            outputTable.Columns.Add(inputTable.Columns[0].ColumnName);
 
             // Header row's second column onwards, 'inputTable's first column taken
             foreach (DataRow inRow in inputTable.Rows)
             {
-                string newColName = inRow[0].ToString();
-                outputTable.Columns.Add(newColName);
+                outputTable.Columns.Add(inRow[0].ToString());
             }
 
             // Add rows by looping columns        
@@ -264,11 +259,10 @@ namespace MySQLGlance.Engine
                 DataRow newRow = outputTable.NewRow();
 
                 // First column is inputTable's Header row's second column
-                newRow[0] = inputTable.Columns[rCount].ColumnName.ToString();
+                newRow[0] = inputTable.Columns[rCount].ColumnName;
                 for (int cCount = 0; cCount <= inputTable.Rows.Count - 1; cCount++)
                 {
-                    string colValue = inputTable.Rows[cCount][rCount].ToString();
-                    newRow[cCount + 1] = colValue;
+                    newRow[cCount + 1] = inputTable.Rows[cCount][rCount].ToString();
                 }
                 outputTable.Rows.Add(newRow);
             }
