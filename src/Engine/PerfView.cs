@@ -37,7 +37,7 @@ namespace MySQLGlance.Engine
                 }
                 return new DateTime(0);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return new DateTime(0);
             }
@@ -694,7 +694,7 @@ namespace MySQLGlance.Engine
                 dr = command2.ExecuteReader();
                 myDataTable.Load(dr);
                 return myDataTable;
-            }catch (Exception e)
+            }catch (Exception)
             {
                 
                 return null;
