@@ -33,7 +33,7 @@ namespace MySQLGlance.Engine
             
             // If both snapshots resolve to the same stored sysdate, the interval is zero and every
             // rate stays zero.
-            v_sampl_time = (decimal)((ms1.snapdate - ms2.snapdate).TotalSeconds);
+            v_sampl_time = (decimal)(ms1.snapdate - ms2.snapdate).TotalSeconds;
 
             if (v_sampl_time == decimal.Zero)
             {
