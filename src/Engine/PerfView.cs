@@ -429,7 +429,7 @@ namespace MySQLGlance.Engine
             }
             foreach (DataColumn col in dt.Columns)
             {
-                sb.AppendLine(col.ColumnName + ": " + dt.Rows[0][col.ColumnName]?.ToString());
+                sb.AppendLine(col.ColumnName + ": " + dt.Rows[0][col.ColumnName]);
             }
             return sb.ToString();
         }
@@ -623,7 +623,7 @@ namespace MySQLGlance.Engine
         /// <summary>
         /// Reads the statement snapshot nearest to target; full_scan '*' is shown as yes.
         /// </summary>
-        public DataTable ViewTopStatement(System.DateTime target  )
+        public DataTable ViewTopStatement(DateTime target  )
         {
             var command = new SQLiteCommand("select digest,query,elapsed,case full_scan when '*' then 'yes' else 'no' end as full_scan" +
                 ",exec_count,rows_sent_avg," +
@@ -755,7 +755,7 @@ namespace MySQLGlance.Engine
             }
             command = new SQLiteCommand("end", store.m_dbConnection);
             command.ExecuteNonQuery();
-            logger.Info("table " + targetname +" sync " + dt.Rows.Count.ToString()+ " rows");
+            logger.Info("table " + targetname +" sync " + dt.Rows.Count + " rows");
             }
 
         public static string BuildInsertSQL(DataTable dt,string targettablename)
